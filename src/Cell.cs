@@ -1292,7 +1292,7 @@ namespace ObreZa
                     case "uuml": value = 'ü'; break; //"small-u!
                     case "yacute": value = 'ý'; break; //small-y, accent!
                     case "thorn": value = 'þ'; break; //Icelandic
-                    case "yuml": value = 'ý'; break;
+                    case "yuml": value = 'ÿ'; break;
                     //Extended latin
                     case "OElig": value = 'Œ'; break;
                     case "oelig": value = 'œ'; break;

@@ -116,7 +116,7 @@ namespace ObreZa
             if (args[0] == "file")
             {
                 FileInfo fi = new FileInfo(args[1]);
-                if (fi.Extension == ".doc")
+                if (fi.Extension.ToLower() == ".doc")
                 {
                     TextReader txtr = new StreamReader(fi.FullName);
                     char[] docType = new char[5];
@@ -264,7 +264,7 @@ namespace ObreZa
 
                     case "file":
                         FileInfo fi = new FileInfo(args[1]);
-                        if (fi.Extension == ".doc" || fi.Extension == ".rtf")
+                        if (fi.Extension.ToLower() == ".doc" || fi.Extension.ToLower() == ".rtf")
                         {
                             // Applied only to .doc and .rtf input, before the RTF-derived HTML is
                             // added.
@@ -318,8 +318,7 @@ namespace ObreZa
         }
 
         /// <summary>
-        /// Builds HTML for a local file, chosen by extension. Matching is exact and case-sensitive,
-        /// so ".TXT" falls through to the image branch.
+        /// Builds HTML for a local file, chosen by extension without regard to case.
         /// </summary>
         private static string createFileHTML(string filename)        
         {
@@ -327,7 +326,7 @@ namespace ObreZa
 
             string html ="";
 
-            switch (fi.Extension)
+            switch (fi.Extension.ToLower())
             {         
                 case ".doc":
                 case ".rtf":
@@ -341,11 +340,11 @@ namespace ObreZa
                 case ".txt":
                     // true lets the reader detect the encoding from a byte-order mark. Text is
                     // placed into the body without escaping, so any markup characters in it are
-                    // interpreted as HTML.
+                    // interpreted as HTML. Its line breaks become <br> to keep its lines.
                     tr = new StreamReader(filename, true);
                     string txt = tr.ReadToEnd();
                     tr.Close();
-                    html = "<html><body>" + txt + "</body></html>";
+                    html = "<html><body>" + txt.Replace("\r\n", "<br>").Replace("\n", "<br>") + "</body></html>";
                     break;
 
                 case ".htm":

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
-using Microsoft.WindowsMobile.PocketOutlook.MessageInterception;
 
 namespace ObreZa
 {
@@ -247,11 +246,8 @@ namespace ObreZa
 
                 m_filename += nameTextBox.Text;
 
-                // The whole path is lowercased before the extension check, so "Report.PDF" becomes
-                // "report.pdf" and gets no second ".pdf".
-                m_filename = m_filename.ToLower();
-
-                if (!m_filename.EndsWith(".pdf"))
+                // The extension check ignores case, so "Report.PDF" gets no second ".pdf".
+                if (!m_filename.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
                 {
                     m_filename += ".pdf";
                 }
