@@ -386,9 +386,9 @@ namespace ObreZa
                             currSugeridoLength += len;
                             short left = 0;
                             if (getCenterAlign())
-                                left = (short)(((float)(max - currSugeridoLength/TextContent.scale)) / 2 / 0.75);
+                                left = (short)Math.Round((max - currSugeridoLength) / TextContent.scale / 2);
                             else
-                                left = (short)(((float)(max - currSugeridoLength/TextContent.scale)) /  0.75);
+                                left = (short)Math.Round((max - currSugeridoLength) / TextContent.scale);
 
                             if (left < 0) left = 0;
                             currDiv.setLeft(left);

@@ -24,10 +24,16 @@ namespace REFluidPDF2Lib
         }
 
         /// <summary>
-        /// Turns the space at each line break into \n, so that no line is wider than width points.
-        /// Existing \n are kept and a single word wider than width stays whole on its own line. The
-        /// text keeps its length. All fonts are the Liberation fonts, so useStandardFonts changes
-        /// nothing.
+        /// The unit in which widths are measured and wrapped: the renderer reads a width from this
+        /// library as the drawn width in points times this factor, its TextContent.scale.
+        /// </summary>
+        private const double Unit = 1.05;
+
+        /// <summary>
+        /// Turns the space at each line break into \n, so that no line is wider than width, in the
+        /// library's unit of 1.05 times the drawn width in points. Existing \n are kept and a single
+        /// word wider than width stays whole on its own line. The text keeps its length. All fonts
+        /// are the Liberation fonts, so useStandardFonts changes nothing.
         /// </summary>
         public void WordWrap(ref string text, int size, tagFont font, tagFontStyle style, int useStandardFonts, int width)
         {
@@ -48,7 +54,7 @@ namespace REFluidPDF2Lib
                 {
                     // The line up to here, without this space, is too wide: break at the space
                     // before the last word. The last word alone stays, even when it is too wide.
-                    if (lastSpace >= lineStart && FontManager.Measure(new string(chars, lineStart, i - lineStart), xfont) > width)
+                    if (lastSpace >= lineStart && FontManager.Measure(new string(chars, lineStart, i - lineStart), xfont) * Unit > width)
                     {
                         chars[lastSpace] = '\n';
                         lineStart = lastSpace + 1;
@@ -65,7 +71,8 @@ namespace REFluidPDF2Lib
         }
 
         /// <summary>
-        /// Width in points of the widest line of text, rounded up.
+        /// Width of the widest line of text in the library's unit, 1.05 times the drawn width in
+        /// points, to the nearest whole unit.
         /// </summary>
         public int get_MaxWidth(string text, tagFont font, tagFontStyle style, int size, int useStandardFonts)
         {
@@ -78,10 +85,9 @@ namespace REFluidPDF2Lib
             double max = 0;
             foreach (string line in text.Split('\n'))
             {
-                max = Math.Max(max, FontManager.Measure(line.Replace("\r", ""), xfont));
+                max = Math.Max(max, FontManager.Measure(line.Replace("\r", ""), xfont) * Unit);
             }
-            // A hair over a whole point, as in 60.01, comes from the font's units and counts as 60.
-            return (int)Math.Ceiling(max - 0.05);
+            return (int)Math.Round(max);
         }
     }
 

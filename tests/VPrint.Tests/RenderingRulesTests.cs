@@ -78,5 +78,21 @@ namespace ObreZa.Tests
             Assert.True(at(1, 1) > at(0, 3));
             Assert.Equal(14.4, at(2, 2) - at(0, 2), 0);
         }
+
+        [Fact]
+        public void TextStaysInsideTheMarginsAndRightAlignedLinesEndAtTheRight()
+        {
+            string pdf = Program.Html("<p>" + String.Concat(System.Linq.Enumerable.Repeat("lorem ipsum dolor ", 40)) +
+                "</p><p align=\"right\">Short right line</p>");
+            MatchCollection words = Regex.Matches(Program.Text(pdf, "-bbox"), "xMax=\"([0-9.]+)\" yMax=\"[0-9.]+\">(\\w+)<");
+            Func<int, double> end = w => Double.Parse(words[w].Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+
+            Assert.Equal(123, words.Count);
+            for (int w = 0; w < words.Count; w++)
+                Assert.True(end(w) <= 576, words[w].Groups[2].Value + " ends at " + end(w));
+            // The right-aligned line ends within the 6 points of the "_" that keeps it off the edge,
+            // and a point of rounding.
+            Assert.InRange(end(words.Count - 1), 569, 576);
+        }
     }
 }
