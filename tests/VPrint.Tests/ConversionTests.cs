@@ -105,6 +105,21 @@ namespace ObreZa.Tests
         }
 
         [Fact]
+        public void HtmlPageResolvesItsImagesAgainstTheBaseLocation()
+        {
+            string pageDir = Program.NewFolder();
+            string baseDir = Program.NewFolder();
+            Directory.CreateDirectory(Path.Combine(baseDir, "sub"));
+            Program.Image(Path.Combine(baseDir, "sub", "pic.png"), 48, 24);
+            string page = Path.Combine(pageDir, "saved.html");
+            File.WriteAllText(page, "<p>Picture</p><img src=\"sub/pic.png\">");
+            string pdf = Path.Combine(pageDir, "saved.pdf");
+
+            Assert.Equal(DialogResult.OK, Program.Run(pdf, new string[] { "html", page, baseDir }));
+            Assert.Contains(" 48    24 ", Program.Tool("pdfimages", "-list \"" + pdf + "\""));
+        }
+
+        [Fact]
         public void OutlookItemsBecomePdfs()
         {
             string dir = Program.NewFolder();

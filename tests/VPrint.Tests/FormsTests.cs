@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -12,6 +14,48 @@ namespace ObreZa.Tests
         private static T Control<T>(Form form, string name)
         {
             return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        private static void Click(Form form, string handler)
+        {
+            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+
+        [Fact]
+        public void MainFormGivesTheFullPathOfAnExistingFile()
+        {
+            string file = Path.Combine(Program.NewFolder(), "Pick.html");
+            File.WriteAllText(file, "<p>x</p>");
+            using (MainForm form = new MainForm())
+            {
+                Control<TextBox>(form, "pathTextBox").Text = file;
+                Click(form, "OK_Click");
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                Assert.Equal(file, form.getFileName());
+            }
+        }
+
+        [Fact]
+        public void SaveAsNamesTheFileInTheChosenFolderKeepingItsCase()
+        {
+            bool madeRoot = !Directory.Exists("/My Documents");
+            string folder = "Work " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Directory.CreateDirectory("/My Documents/" + folder);
+            try
+            {
+                using (SaveAsForm form = new SaveAsForm())
+                {
+                    Control<ComboBox>(form, "folderComboBox").SelectedItem = folder;
+                    Control<TextBox>(form, "nameTextBox").Text = "Report.PDF";
+                    Click(form, "Save_Click");
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                    Assert.Equal("/My Documents/" + folder + "/Report.PDF", form.getFileName());
+                }
+            }
+            finally
+            {
+                Directory.Delete(madeRoot ? "/My Documents" : "/My Documents/" + folder, true);
+            }
         }
 
         [Fact]
