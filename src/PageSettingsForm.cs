@@ -372,24 +372,17 @@ namespace ObreZa
             }
 
             value = 0;
-
-            MessageBox.Show(
-                field + " must be a whole number from " + min + " to " + Int16.MaxValue + ".",
-                "Page Settings",
-                MessageBoxButtons.OK,
-                MessageBoxIcon.Exclamation,
-                MessageBoxDefaultButton.Button1);
-
-            box.Focus();
-            box.SelectAll();
-
+            refuse(field + " must be a whole number from " + min + " to " + Int16.MaxValue + ".", box);
             return false;
         }
 
-        private void showNoPrintableArea(string fields, string dimension, TextBox box)
+        /// <summary>
+        /// Shows why a value is refused and gives its box the focus.
+        /// </summary>
+        private void refuse(string message, TextBox box)
         {
             MessageBox.Show(
-                "The " + fields + " margins leave no printable area. Together they must be less than the page " + dimension + ".",
+                message,
                 "Page Settings",
                 MessageBoxButtons.OK,
                 MessageBoxIcon.Exclamation,
@@ -416,13 +409,13 @@ namespace ObreZa
 
             if (top + bottom >= height)
             {
-                showNoPrintableArea("top and bottom", "height", topTextBox);
+                refuse("The top and bottom margins leave no printable area. Together they must be less than the page height.", topTextBox);
                 return;
             }
 
             if (left + right >= width)
             {
-                showNoPrintableArea("left and right", "width", leftTextBox);
+                refuse("The left and right margins leave no printable area. Together they must be less than the page width.", leftTextBox);
                 return;
             }
 
