@@ -222,8 +222,6 @@ namespace ObreZa
             if (nameTextBox.Text.Trim() != "" 
                 && nameTextBox.Text.Trim().LastIndexOfAny(invalidChars) == -1)
             {
-                DialogResult = DialogResult.OK;
-
                 // Picks the card root in the same order as the folder list, so the chosen folder
                 // is under the same root.
                 if (locationComboBox.SelectedIndex == 0)
@@ -280,6 +278,7 @@ namespace ObreZa
                         }
                         else
                         {
+                            DialogResult = DialogResult.OK;
                             Close();
                         }
                     }
@@ -287,6 +286,7 @@ namespace ObreZa
                 }
                 else
                 {
+                    DialogResult = DialogResult.OK;
                     Close();
                 }
             }

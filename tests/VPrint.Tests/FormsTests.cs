@@ -38,10 +38,7 @@ namespace ObreZa.Tests
         [Fact]
         public void SaveAsNamesTheFileInTheChosenFolderKeepingItsCase()
         {
-            bool madeRoot = !Directory.Exists("/My Documents");
-            string folder = "Work " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Directory.CreateDirectory("/My Documents/" + folder);
-            try
+            InWorkFolder(folder =>
             {
                 using (SaveAsForm form = new SaveAsForm())
                 {
@@ -51,6 +48,52 @@ namespace ObreZa.Tests
                     Assert.Equal(DialogResult.OK, form.DialogResult);
                     Assert.Equal("/My Documents/" + folder + "/Report.PDF", form.getFileName());
                 }
+            });
+        }
+
+        [Fact]
+        public void AnsweringNoToOverwriteKeepsTheFileAndGivesNoResult()
+        {
+            InWorkFolder(folder =>
+            {
+                string existing = "/My Documents/" + folder + "/Old.pdf";
+                File.WriteAllText(existing, "old");
+                using (SaveAsForm form = new SaveAsForm())
+                using (Timer answer = new Timer())
+                {
+                    // Answers No to the overwrite question from inside the question's own loop.
+                    answer.Interval = 200;
+                    answer.Tick += delegate
+                    {
+                        foreach (Form open in Application.OpenForms)
+                        {
+                            if (open != form)
+                            {
+                                open.DialogResult = DialogResult.No;
+                                break;
+                            }
+                        }
+                    };
+                    answer.Start();
+                    Control<ComboBox>(form, "folderComboBox").SelectedItem = folder;
+                    Control<TextBox>(form, "nameTextBox").Text = "Old";
+                    Click(form, "Save_Click");
+                    answer.Stop();
+                    Assert.Equal(DialogResult.None, form.DialogResult);
+                    Assert.Equal("old", File.ReadAllText(existing));
+                }
+            });
+        }
+
+        // Runs a job with a new folder under /My Documents, removed afterwards.
+        private static void InWorkFolder(Action<string> job)
+        {
+            bool madeRoot = !Directory.Exists("/My Documents");
+            string folder = "Work " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Directory.CreateDirectory("/My Documents/" + folder);
+            try
+            {
+                job(folder);
             }
             finally
             {
