@@ -122,23 +122,31 @@ namespace ObreZa
                             processSubAtt(allStyles[x]);
                         break;
                     case "width":
-                        // Any "p" is taken as a pixel suffix, so "120px" gives 120. "50%" with a
-                        // parent width of 300 gives 150.
-                        if (a.Value.IndexOf("p") != -1)
-                            m_width = short.Parse(a.Value.Substring(0, a.Value.IndexOf('p')));
-                        else if (a.Value.IndexOf("%") != -1)
-                            m_width = (short) ((short.Parse(a.Value.Substring(0, a.Value.IndexOf('%'))) * (m_parent.getWidth()))/100);
-                        else if (a.Value.Trim() != "")
+                        // A width that is not a number is left out, as a malformed style is, so the
+                        // cell still takes its content and keeps its parent's width.
+                        try
                         {
-                            m_width = short.Parse(a.Value);
-                            // A bare 100 is read as 100% when ProcessPercents is set, so a parent
-                            // width of 300 gives 300 rather than 100.
-                            if (m_width == 100 && HTML2PDF.ProcessPercents)
-                                m_width = (short)(m_width * m_parent.getWidth() / 100);
+                            // Any "p" is taken as a pixel suffix, so "120px" gives 120. "50%" with a
+                            // parent width of 300 gives 150.
+                            if (a.Value.IndexOf("p") != -1)
+                                m_width = short.Parse(a.Value.Substring(0, a.Value.IndexOf('p')));
+                            else if (a.Value.IndexOf("%") != -1)
+                                m_width = (short) ((short.Parse(a.Value.Substring(0, a.Value.IndexOf('%'))) * (m_parent.getWidth()))/100);
+                            else if (a.Value.Trim() != "")
+                            {
+                                m_width = short.Parse(a.Value);
+                                // A bare 100 is read as 100% when ProcessPercents is set, so a parent
+                                // width of 300 gives 300 rather than 100.
+                                if (m_width == 100 && HTML2PDF.ProcessPercents)
+                                    m_width = (short)(m_width * m_parent.getWidth() / 100);
+                            }
+                            else
+                                break;
+                            m_widthSpecified = true;
                         }
-                        else
-                            break;
-                        m_widthSpecified = true;
+                        catch (Exception)
+                        {
+                        }
                         break;
                     case "align":
                         if (a.Value.ToLower().Trim() == "center")
@@ -303,6 +311,7 @@ namespace ObreZa
                         // items on the same line go into the Div that is already in the list.
                         m_contents.Insert(i + 1, currDiv);
                         isNewDiv = true;
+                        res = true;
                     }
                     currSugeridoLength += imageLength;
 
@@ -320,10 +329,13 @@ namespace ObreZa
                     currDiv.setLeft(left);
 
                     // The source image has been copied into the Div. Stepping back keeps the loop
-                    // from skipping whatever slid into slot i.
+                    // from skipping whatever slid into slot i, unless that is the Div just inserted.
                     m_contents.Remove(m_contents[i]);
                     CellContentCount -= 1;
-                    i -= 1;
+                    if (!res)
+                        i -= 1;
+                    else
+                        res = false;
                 }
                 else if (m_contents[i].GetType() == typeof(TextContent))
                 {
@@ -416,7 +428,7 @@ namespace ObreZa
                                     SALTO.setSize(((TextContent)m_contents[i]).getSize());
                                     SALTO.setStyle(((TextContent)m_contents[i]).getStyle());
                                     SALTO.setText("\n");
-                                    current.doNotIgnore();
+                                    SALTO.doNotIgnore();
                                     currDiv.m_contents.Add(SALTO);
                                     lastValidChar = '\n';
                                 }
@@ -906,11 +918,10 @@ namespace ObreZa
                                    ( leftToProcessTag.Name.Equals("/td") || leftToProcessTag.Name.Equals("/th")) )))
                             {
                                 // A paragraph passes any closing tag other than /p on to its
-                                // parent.
+                                // parent, so the tag is kept in leftToProcessTag.
                                 if (m_type == CellType.Paragraph &&
                                     !leftToProcessTag.Name.Equals("/p"))
                                 {
-                                    leftToProcessTag = tag;
                                     break;
                                 }
                                 else
@@ -961,7 +972,7 @@ namespace ObreZa
                                     if (tag["width"].Value.IndexOf("p") != -1)
                                         current.setWidth(short.Parse(tag["width"].Value.Substring(0, tag["width"].Value.IndexOf('p'))));
                                     else if (tag["width"].Value.IndexOf("%") != -1)
-                                        current.setWidth((short)((short.Parse(tag["width"].Value.Substring(0, tag["width"].Value.IndexOf('%'))) * (m_parent.getWidth())) / 100));
+                                        current.setWidth((short)((short.Parse(tag["width"].Value.Substring(0, tag["width"].Value.IndexOf('%'))) * (getWidth())) / 100));
                                     else if (tag["width"].Value.Trim() != "")
                                         current.setWidth(short.Parse(tag["width"].Value));
                                 }
@@ -990,7 +1001,7 @@ namespace ObreZa
                                                 if (styleAttr[1].IndexOf("p") != -1)
                                                     width = short.Parse(styleAttr[1].Substring(0, styleAttr[1].IndexOf('p')));
                                                 else if (styleAttr[1].IndexOf("%") != -1)
-                                                    width = (short)((short.Parse(styleAttr[1].Substring(0, styleAttr[1].IndexOf('%'))) * (m_parent.getWidth())) / 100);
+                                                    width = (short)((short.Parse(styleAttr[1].Substring(0, styleAttr[1].IndexOf('%'))) * (getWidth())) / 100);
                                                 else if (styleAttr[1].Trim() != "")
                                                     width = short.Parse(styleAttr[1]);
                                                 else

@@ -16,7 +16,7 @@ namespace ObreZa
 
         bool m_dirty;
 
-        static string linkColor = "blue";
+        string linkColor = "blue";
 
         public HTMLStateManager()
         {
@@ -57,6 +57,9 @@ namespace ObreZa
                 case "samp":
                 case "span":
                 case "a":
+                case "font":
+                case "small":
+                case "big":
                 case "/b":
                 case "/u":
                 case "/strong":
@@ -70,6 +73,9 @@ namespace ObreZa
                 case "/samp":
                 case "/span":
                 case "/a":
+                case "/font":
+                case "/small":
+                case "/big":
                     return true;
                 
             }
@@ -254,26 +260,26 @@ namespace ObreZa
             switch (attName.ToLower().Trim())
             {
                 case "font-style":
-                    switch (tokens[1].ToLower())
+                    switch (tokens[1].ToLower().Trim())
                     {
                         case "italic":
                         case "oblique":
                             m_currentState.fontStyle |= tagFontStyle.fsItalic;
                             break;
                         case "normal":
-                            m_currentState.fontStyle = tagFontStyle.fsNormal;
+                            m_currentState.fontStyle &= ~tagFontStyle.fsItalic;
                             break;
                     }
                     break;
                 case "font-weight":
-                    switch (tokens[1].ToLower())
+                    switch (tokens[1].ToLower().Trim())
                     {
                         case "bold":
                         case "bolder":
                             m_currentState.fontStyle |= tagFontStyle.fsBold;
                             break;
                         case "normal":
-                            m_currentState.fontStyle = tagFontStyle.fsNormal;
+                            m_currentState.fontStyle &= ~tagFontStyle.fsBold;
                             break;
                     }
                     break;
@@ -281,7 +287,7 @@ namespace ObreZa
                     setFont(tokens[1]);
                     break;
                 case "font-size":
-                    setFontSize(tokens[1]);
+                    setFontSize(tokens[1].Trim());
                     break;
                 case "color":
                 case "font-color":
@@ -300,10 +306,12 @@ namespace ObreZa
                 m_currentState.fontColor = (Color.Black.ToArgb());
                 
             }
-            else if (color[0].Equals('#'))
+            else if (color.StartsWith("#"))
             {
-                m_currentState.fontColor = Int32.Parse(color.Substring(1),
-                    System.Globalization.NumberStyles.HexNumber);
+                // A value that is not hex is taken as black, as an unknown colour name is.
+                if (!Int32.TryParse(color.Substring(1), System.Globalization.NumberStyles.HexNumber,
+                    null, out m_currentState.fontColor))
+                    m_currentState.fontColor = Color.Black.ToArgb();
             }
             else
             {
@@ -467,6 +475,10 @@ namespace ObreZa
             double newSize = -1;
             
             newSize = Double.Parse(size);
+            // A signed size such as +1 or -1 is relative to size 2, whose 12 points are the
+            // default text size.
+            if (size.Trim().StartsWith("+") || size.Trim().StartsWith("-"))
+                newSize += 2;
             short sizeNum = (short)(newSize);
             if (sizeNum > 7)
             {

@@ -130,15 +130,22 @@ namespace ObreZa
             {
                 Cell.lastValidChar = ' ';
                 string fn = "";
+                string jpeg = "";
 
                 try
                 {
                     fn = ImageContent.getFile(m_background);
 
+                    // The image is converted into a temporary JPEG file, so the file it is read
+                    // from stays as it is.
                     try
                     {
-                        System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(fn);
-                        bmp.Save(fn, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(fn))
+                        {
+                            jpeg = System.IO.Path.GetTempFileName();
+                            bmp.Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        }
+                        fn = jpeg;
                     }
                     catch (Exception)
                     {
@@ -146,6 +153,10 @@ namespace ObreZa
                 }
                 catch (Exception)
                 {
+                    if (m_topLevel)
+                    {
+                        m_topLevelProcess = true;
+                    }
                     return;
                 }
 
@@ -171,6 +182,8 @@ namespace ObreZa
                     m_height,
                     0,
                     300);
+                if (fn == jpeg)
+                    System.IO.File.Delete(jpeg);
             }
 
             int localCursorY = m_cursorY;

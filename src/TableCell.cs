@@ -55,15 +55,22 @@ namespace ObreZa
             if (m_background.Length > 0 && getWidth() > 0)
             {
                 string fn = "";
+                string jpeg = "";
 
                 try
                 {
                     fn = ImageContent.getFile(m_background);
 
+                    // The image is converted into a temporary JPEG file, so the file it is read
+                    // from stays as it is.
                     try
                     {
-                        System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(fn);
-                        bmp.Save(fn, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(fn))
+                        {
+                            jpeg = System.IO.Path.GetTempFileName();
+                            bmp.Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        }
+                        fn = jpeg;
                     }
                     catch (Exception)
                     {
@@ -93,6 +100,8 @@ namespace ObreZa
                     m_height,
                     0,
                     300);
+                if (fn == jpeg)
+                    System.IO.File.Delete(jpeg);
             }
 
             base.Render(pageMgr);

@@ -106,6 +106,37 @@ namespace ObreZa.Tests
             }
         }
 
+        /// <summary>
+        /// Gives each word of the PDF with its box: xMin, yMin, xMax and yMax in points.
+        /// </summary>
+        public static System.Collections.Generic.Dictionary<string, double[]> Boxes(string pdf)
+        {
+            var boxes = new System.Collections.Generic.Dictionary<string, double[]>();
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(Text(pdf, "-bbox"),
+                "xMin=\"([0-9.]+)\" yMin=\"([0-9.]+)\" xMax=\"([0-9.]+)\" yMax=\"([0-9.]+)\">([^<]+)<"))
+            {
+                double[] box = new double[4];
+                for (int i = 0; i < 4; i++)
+                    box[i] = Double.Parse(m.Groups[i + 1].Value, System.Globalization.CultureInfo.InvariantCulture);
+                boxes[m.Groups[5].Value] = box;
+            }
+            return boxes;
+        }
+
+        /// <summary>
+        /// Tells whether the first page, drawn at 72 dots an inch, has red in its top rows.
+        /// </summary>
+        public static bool Red(string pdf, int rows)
+        {
+            Tool("pdftoppm", "-r 72 -png -singlefile \"" + pdf + "\" \"" + pdf + "\"");
+            bool red = false;
+            using (Bitmap page = new Bitmap(pdf + ".png"))
+                for (int x = 0; x < page.Width; x++)
+                    for (int y = 0; y < rows; y++)
+                        red |= page.GetPixel(x, y).R > 200 && page.GetPixel(x, y).G < 80;
+            return red;
+        }
+
         public static int Pages(string pdf, string options = "")
         {
             string info = Tool("pdfinfo", options + " \"" + pdf + "\"");
