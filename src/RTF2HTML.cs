@@ -75,8 +75,8 @@ namespace ObreZa
 
                     // remove '\' and the bracket. 
                     m_rtf = m_rtf.Remove(index - 1, 2);
-                    // set index 
-                    index -= 2;
+                    // set index to the removed '\', where the entity goes. 
+                    index -= 1;
                     if(tmpch == '{')
                     {
                         // replace "&#123;". 
@@ -87,8 +87,8 @@ namespace ObreZa
                         // replace "&#125;". 
                         m_rtf = m_rtf.Insert(index, "&#125;");
                     }
-                    // set index to (+ 6(added str)). 
-                    index += 6;
+                    // set index to the last charactor of the added str(+ 5). 
+                    index += 5;
                 }
                 if(count == 0)
                 {
@@ -105,8 +105,9 @@ namespace ObreZa
                 // if rtf don't have viewkind, then set position before pard. 
                 index = m_rtf.IndexOf("\\pard");
 
-            // remove from pos 0 to index(pos at \viewind or \pard). 
-            m_rtf = m_rtf.Remove(0, index);
+            // remove from pos 0 to index(pos at \viewind or \pard). if rtf has neither, remove nothing. 
+            if (index != -1)
+                m_rtf = m_rtf.Remove(0, index);
 
             // technical - set progress 2. 
             e = new ConvProgressEventArgs(2);
@@ -210,8 +211,15 @@ namespace ObreZa
             // while picture found.
             while (pindex != -1)
             {
-                // find last '}' about each pic tag. 
-                lastindex = m_rtf.IndexOf('}', pindex);
+                // find last '}' about each pic tag, counting the nested groups like {\*\blipuid ...}. 
+                int bracketcount = 0;
+                for (lastindex = pindex; ; lastindex++)
+                {
+                    if (m_rtf[lastindex] == '{')
+                        bracketcount++;
+                    else if (m_rtf[lastindex] == '}' && --bracketcount == 0)
+                        break;
+                }
                 // remove pict tag. 
                 m_rtf = m_rtf.Remove(pindex, lastindex - pindex + 1);
                 // find next pict. 
@@ -790,8 +798,8 @@ namespace ObreZa
                 // while previous index is not -1. 
                 while (index != -1)
                 {
-                    // get literal behind by '\'. 
-                    char tempchar = m_rtf[index+tmpindex];
+                    // get literal behind by '\'. the end of rtf ends the tag word like a blank. 
+                    char tempchar = index + tmpindex < m_rtf.Length ? m_rtf[index+tmpindex] : ' ';
                     // until meet not a character. 
                     if (!(char.IsLetterOrDigit(tempchar)) && tempchar != '-')
                     {
@@ -1046,8 +1054,8 @@ namespace ObreZa
                     int tempsplit = int.Parse(m_rtf.Substring(tempindex + 3, tindex - 3)) / 2;
                     // remove "\fs32". other words remove size value. 
                     m_rtf = m_rtf.Remove(tempindex, tindex);
-                    // insert font tag in rtf to difference font size only through setting size in hmtl. 
-                    m_rtf = m_rtf.Insert(tempindex, "<font size=\"" + tempsplit.ToString() + "px\">");
+                    // insert font tag in rtf to difference font size only through setting size in hmtl. html font size is 1 to 7. 
+                    m_rtf = m_rtf.Insert(tempindex, "<font size=\"" + getFontSize(tempsplit).ToString() + "\">");
                     // array about bracket. 
                     char[] braket = { '{', '}' };
                     // for match bracket number. 

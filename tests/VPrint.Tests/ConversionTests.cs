@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
 
@@ -54,13 +56,37 @@ namespace ObreZa.Tests
             string dir = Program.NewFolder();
             string rtf = Path.Combine(dir, "letter.rtf");
             File.WriteAllText(rtf, "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fnil\\fcharset0 Times New Roman;}}{\\colortbl ;\\red255\\green0\\blue0;}\n" +
-                "\\viewkind4\\uc1\\pard\\f0\\fs24 Dear \\b Sir\\b0 ,\\par Please find \\cf1\\i the\\cf0\\i0  report.\\par\n}");
+                "\\viewkind4\\uc1\\pard\\f0\\fs24 Dear \\b Sir\\b0 ,\\par Please find \\cf1\\i the\\cf0\\i0  report \\{draft\\}.\\par\n" +
+                "{\\pict\\pngblip{\\*\\blipuid 0123abcd}\n89504e470d0a}{\\fs96 Thanks}\\par\n}");
             string pdf = Path.Combine(dir, "letter.pdf");
 
             Assert.Equal(DialogResult.OK, Program.Run(pdf, new string[] { "file", rtf, dir }));
             string text = Program.Text(pdf);
             Assert.Contains("Dear Sir,", text);
-            Assert.Contains("Please find the report.", text);
+            // The escaped braces stay where they are, and the picture's data is left out.
+            Assert.Contains("Please find the report {draft}.", text);
+            Assert.DoesNotContain("89504e47", text);
+
+            // \fs96 (48 points) takes html font size 7, drawn at 36 points: three times the 12 points of \fs24.
+            string box = Program.Text(pdf, "-bbox");
+            Func<string, double> height = word =>
+            {
+                Match m = Regex.Match(box, "yMin=\"([0-9.]+)\" xMax=\"[0-9.]+\" yMax=\"([0-9.]+)\">" + word + "<");
+                return Double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) - Double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
+            };
+            Assert.Equal(3.0, height("Thanks") / height("Dear"), 1);
+        }
+
+        [Fact]
+        public void RtfWithoutViewkindOrPard()
+        {
+            string dir = Program.NewFolder();
+            string rtf = Path.Combine(dir, "plain.rtf");
+            File.WriteAllText(rtf, "{\\rtf1\\ansi Hello plain world.\n}");
+            string pdf = Path.Combine(dir, "plain.pdf");
+
+            Assert.Equal(DialogResult.OK, Program.Run(pdf, new string[] { "file", rtf, dir }));
+            Assert.Equal("Hello plain world.", Program.Text(pdf).Trim());
         }
 
         [Fact]
