@@ -28,6 +28,7 @@ namespace ObreZa
         private static string filename;
         private static bool isEnglishUnits;
         private static string pwd;
+        private static string jpgfile;
 
         private static string deviceId;
         private static string licKey;
@@ -123,6 +124,7 @@ namespace ObreZa
                     txtr.Read(docType, 0, 5);
                     if (new string(docType) != "{\\rtf")
                     {
+                        txtr.Close();
                         MessageBox.Show("PDF creation halted.\nFile is not in rtf format.", "Wrong Format", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                         return;
                     }
@@ -204,6 +206,7 @@ namespace ObreZa
             }
             catch(Exception e)
             {
+                MessageBox.Show("Unable to attach or show the PDF.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
             }
         }
 
@@ -305,6 +308,13 @@ namespace ObreZa
 
                 // Runs for every source kind, including an "outlook" id that matched no branch.
                 conv.Save(filename,deviceId,licKey);
+
+                // A contact's picture is read from its temporary file while saving, so the file
+                // is removed only now.
+                if (jpgfile != null)
+                {
+                    File.Delete(jpgfile);
+                }
                  
                 progForm.Invoke(new ProgressForm.NotifyCompleteDelegate(progForm.NotifyComplete));
             }
@@ -338,12 +348,13 @@ namespace ObreZa
                     break;
 
                 case ".txt":
-                    // true lets the reader detect the encoding from a byte-order mark. Text is
-                    // placed into the body without escaping, so any markup characters in it are
-                    // interpreted as HTML. Its line breaks become <br> to keep its lines.
+                    // true lets the reader detect the encoding from a byte-order mark. Its markup
+                    // characters are escaped so the text shows as written, and its line breaks
+                    // become <br> to keep its lines.
                     tr = new StreamReader(filename, true);
                     string txt = tr.ReadToEnd();
                     tr.Close();
+                    txt = txt.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
                     html = "<html><body>" + txt.Replace("\r\n", "<br>").Replace("\n", "<br>") + "</body></html>";
                     break;
 
@@ -410,7 +421,7 @@ namespace ObreZa
             {
                 // The picture is written to a new temp file as JPEG so the HTML can reference it
                 // by path.
-                string jpgfile = Path.GetTempFileName();
+                jpgfile = Path.GetTempFileName();
                 contact.Picture.Save(jpgfile, ImageFormat.Jpeg);
                 html += "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;<img src=\"" + jpgfile + "\">";
             }            

@@ -236,6 +236,13 @@ namespace ObreZa
                 {
                     m_filename = "/Storage Card/";
                 }
+                else
+                {
+                    // The card was removed, so as in the folder list it switches back to main
+                    // memory and the dialog stays open.
+                    locationComboBox.SelectedIndex = 0;
+                    return;
+                }
 
                 if (folderComboBox.SelectedItem.ToString() != "None")
                 {
@@ -261,7 +268,18 @@ namespace ObreZa
                             MessageBoxDefaultButton.Button2)
                          == DialogResult.Yes)
                     {
-                        File.Delete(m_filename);
+                        // A read-only or locked file makes the delete throw. It is then still
+                        // there, and the check below reports it.
+                        try
+                        {
+                            File.Delete(m_filename);
+                        }
+                        catch (IOException)
+                        {
+                        }
+                        catch (UnauthorizedAccessException)
+                        {
+                        }
 
                         if ( File.Exists(m_filename) )
                         {
@@ -272,8 +290,8 @@ namespace ObreZa
                                 MessageBoxIcon.Exclamation,
                                 MessageBoxDefaultButton.Button1);
 
-                             // The delete failed, so the result is reset and the dialog stays
-                             // open.
+                             // The delete failed, so the dialog closes with Cancel and its name
+                             // is not used.
                              DialogResult = DialogResult.Cancel;
                         }
                         else

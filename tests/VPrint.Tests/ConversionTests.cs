@@ -41,11 +41,12 @@ namespace ObreZa.Tests
         {
             string dir = Program.NewFolder();
             string txt = Path.Combine(dir, "NOTES.TXT");
-            File.WriteAllText(txt, "First line\r\nSecond line &yuml;\nThird line\n");
+            File.WriteAllText(txt, "First line\r\nSecond line &yuml;\nThird line\nIf a<b & b>c then <b>a<c</b>\n");
             string pdf = Path.Combine(dir, "notes.pdf");
 
+            // The text shows as written, with its markup characters and entity names kept.
             Assert.Equal(DialogResult.OK, Program.Run(pdf, new string[] { "file", txt, dir }));
-            Assert.Equal("First line\nSecond line ÿ\nThird line", Program.Text(pdf).Trim());
+            Assert.Equal("First line\nSecond line &yuml;\nThird line\nIf a<b & b>c then <b>a<c</b>", Program.Text(pdf).Trim());
         }
 
         [Fact]

@@ -58,31 +58,59 @@ namespace ObreZa.Tests
             {
                 string existing = "/My Documents/" + folder + "/Old.pdf";
                 File.WriteAllText(existing, "old");
-                using (SaveAsForm form = new SaveAsForm())
-                using (Timer answer = new Timer())
+                Assert.Equal(DialogResult.None, SaveAnswering(folder, "Old", DialogResult.No));
+                Assert.Equal("old", File.ReadAllText(existing));
+            });
+        }
+
+        [Fact]
+        public void AFileThatCannotBeDeletedIsReportedAndKept()
+        {
+            InWorkFolder(folder =>
+            {
+                string existing = "/My Documents/" + folder + "/Kept.pdf";
+                File.WriteAllText(existing, "old");
+                // The immutable attribute stops even root from deleting the file.
+                Assert.NotNull(Program.Tool("chattr", "+i \"" + existing + "\""));
+                try
                 {
-                    // Answers No to the overwrite question from inside the question's own loop.
-                    answer.Interval = 200;
-                    answer.Tick += delegate
-                    {
-                        foreach (Form open in Application.OpenForms)
-                        {
-                            if (open != form)
-                            {
-                                open.DialogResult = DialogResult.No;
-                                break;
-                            }
-                        }
-                    };
-                    answer.Start();
-                    Control<ComboBox>(form, "folderComboBox").SelectedItem = folder;
-                    Control<TextBox>(form, "nameTextBox").Text = "Old";
-                    Click(form, "Save_Click");
-                    answer.Stop();
-                    Assert.Equal(DialogResult.None, form.DialogResult);
+                    // Yes to the overwrite question, then OK to the error message.
+                    Assert.Equal(DialogResult.Cancel, SaveAnswering(folder, "Kept", DialogResult.Yes));
                     Assert.Equal("old", File.ReadAllText(existing));
                 }
+                finally
+                {
+                    Program.Tool("chattr", "-i \"" + existing + "\"");
+                }
             });
+        }
+
+        // Presses Save As's Save for a name in a folder, answering each message box it opens with
+        // reply from inside the box's own loop, and gives the dialog's result.
+        private static DialogResult SaveAnswering(string folder, string name, DialogResult reply)
+        {
+            using (SaveAsForm form = new SaveAsForm())
+            using (Timer answer = new Timer())
+            {
+                answer.Interval = 200;
+                answer.Tick += delegate
+                {
+                    foreach (Form open in Application.OpenForms)
+                    {
+                        if (open != form)
+                        {
+                            open.DialogResult = reply;
+                            break;
+                        }
+                    }
+                };
+                answer.Start();
+                Control<ComboBox>(form, "folderComboBox").SelectedItem = folder;
+                Control<TextBox>(form, "nameTextBox").Text = name;
+                Click(form, "Save_Click");
+                answer.Stop();
+                return form.DialogResult;
+            }
         }
 
         // Runs a job with a new folder under /My Documents, removed afterwards.
