@@ -314,6 +314,7 @@ namespace ObreZa
                 if (jpgfile != null)
                 {
                     File.Delete(jpgfile);
+                    jpgfile = null;
                 }
                  
                 progForm.Invoke(new ProgressForm.NotifyCompleteDelegate(progForm.NotifyComplete));
