@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -26,7 +27,13 @@ namespace ObreZa.Tests
             Assert.Contains(" 40    30 ", images);
 
             // The span's colour reaches the page.
-            Assert.True(Program.Red(pdf, 120));
+            Program.Tool("pdftoppm", "-r 72 -png -singlefile \"" + pdf + "\" \"" + pdf + "\"");
+            bool red = false;
+            using (Bitmap page = new Bitmap(pdf + ".png"))
+                for (int x = 0; x < page.Width; x++)
+                    for (int y = 0; y < 120; y++)
+                        red |= page.GetPixel(x, y).R > 200 && page.GetPixel(x, y).G < 80;
+            Assert.True(red);
         }
 
         [Fact]

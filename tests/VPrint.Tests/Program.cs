@@ -123,20 +123,6 @@ namespace ObreZa.Tests
             return boxes;
         }
 
-        /// <summary>
-        /// Tells whether the first page, drawn at 72 dots an inch, has red in its top rows.
-        /// </summary>
-        public static bool Red(string pdf, int rows)
-        {
-            Tool("pdftoppm", "-r 72 -png -singlefile \"" + pdf + "\" \"" + pdf + "\"");
-            bool red = false;
-            using (Bitmap page = new Bitmap(pdf + ".png"))
-                for (int x = 0; x < page.Width; x++)
-                    for (int y = 0; y < rows; y++)
-                        red |= page.GetPixel(x, y).R > 200 && page.GetPixel(x, y).G < 80;
-            return red;
-        }
-
         public static int Pages(string pdf, string options = "")
         {
             string info = Tool("pdfinfo", options + " \"" + pdf + "\"");

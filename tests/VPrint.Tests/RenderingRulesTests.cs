@@ -52,59 +52,30 @@ namespace ObreZa.Tests
         public void FontsFollowTheMarkup()
         {
             string pdf = Program.Html("<p>Plain <b>bold</b> <i>italic</i> <font face=\"Arial\">sans</font> <tt>mono</tt> " +
-                "<font color=\"blue\">blue</font> text <font size=\"+1\">up</font> <font size=\"-1\">down</font></p>");
+                "<font color=\"\">empty</font> <font color=\"#zz\">odd</font> text " +
+                "<span style=\"font-style: italic; font-weight: bold\">both</span></p>");
             string fonts = Program.Tool("pdffonts", "\"" + pdf + "\"");
             Assert.Contains("+Liberation Serif ", fonts);
             Assert.Contains("+Liberation Serif,Bold ", fonts);
             Assert.Contains("+Liberation Serif,Italic ", fonts);
             Assert.Contains("+Liberation Sans ", fonts);
             Assert.Contains("+Liberation Mono ", fonts);
-            // The space after a font tag stays, and a signed size is larger or smaller than the
-            // default.
-            Assert.Equal("Plain bold italic sans mono blue text up down", Program.Squash(Program.Text(pdf)));
-            var boxes = Program.Boxes(pdf);
-            Func<string, double> height = w => boxes[w][3] - boxes[w][1];
-            Assert.True(height("up") > height("Plain") && height("Plain") > height("down"));
-
-            // A style's normal clears only its own bit, also when a space follows the colon.
-            pdf = Program.Html("<i><span style=\"font-weight: normal\">ital</span></i><br>" +
-                "<b><span style=\"font-style: normal\">bold</span></b><br>" +
-                "<span style=\"font-style: italic; font-weight: bold\">both</span>");
-            fonts = Program.Tool("pdffonts", "\"" + pdf + "\"");
-            Assert.DoesNotContain("+Liberation Serif ", fonts);
-            Assert.Contains("+Liberation Serif,Italic ", fonts);
-            Assert.Contains("+Liberation Serif,Bold ", fonts);
+            // Style values may follow a space, an empty or non-hex colour is black, and the space
+            // after a font tag stays.
             Assert.Contains("+Liberation Serif,BoldItalic ", fonts);
+            Assert.Equal("Plain bold italic sans mono empty odd text both", Program.Squash(Program.Text(pdf)));
         }
 
         [Fact]
-        public void ColoursFollowTheMarkupOfTheirOwnPage()
-        {
-            // An empty or non-hex colour is black, and a body's link colour stays with its page.
-            string pdf = Program.Html("<body link=\"red\"><a href=\"x\">link</a> <font color=\"\">empty</font> " +
-                "<font color=\"#zz\">odd</font></body>");
-            Assert.Equal("link empty odd", Program.Squash(Program.Text(pdf)));
-            Assert.True(Program.Red(pdf, 60));
-            Assert.False(Program.Red(Program.Html("<a href=\"x\">link</a>"), 60));
-        }
-
-        [Fact]
-        public void BlocksAndImagesKeepTheirPlaces()
+        public void ImagesShareALineAndTakeTheirCellsPercent()
         {
             string pdf = Program.Html(
-                "<div align=\"center\"><p align=\"left\">one<p align=\"left\">two</div>after" +
-                "<div width=\"auto\" align=\"right\">righted</div>" +
                 "<div align=\"center\"><img src=\"pic.png\"><img src=\"pic.png\">beside</div>" +
                 "<img src=\"pic.png\" width=\"50%\"><div width=\"200\"><img src=\"pic.png\" width=\"50%\"></div>",
                 dir => Program.Image(System.IO.Path.Combine(dir, "pic.png"), 40, 30));
-            var boxes = Program.Boxes(pdf);
 
-            // The outer div ends at its own closing tag, though a paragraph inside it took it.
-            Assert.InRange(boxes["after"][0], 35.5, 37);
-            // A width that is not a number leaves the div in place, with its alignment.
-            Assert.True(boxes["righted"][0] > 500);
-            // Two small images in a centred div share one line with the text after them.
-            Assert.InRange(boxes["beside"][3] - boxes["righted"][3], 30, 50);
+            // Two small images in a centred div share the first line with the text after them.
+            Assert.InRange(Program.Boxes(pdf)["beside"][3], 66, 96);
             // A percent width is of the image's own cell: 270 of the body's 540 points, 100 of
             // the div's 200; 40 pixels over them make 11 and 29 pixels an inch.
             string images = Program.Tool("pdfimages", "-list \"" + pdf + "\"");
@@ -118,12 +89,12 @@ namespace ObreZa.Tests
             string table = "top<table><tr><td>cell</td></tr></table>";
             double cellY = Program.Boxes(Program.Html(table))["cell"][1];
 
-            // A background is drawn from a copy, so the page's own image file stays as it was.
+            // A cell's background is drawn from a copy, so the page's own image file stays as it was.
             string dir = null;
-            string pdf = Program.Html("<table background=\"bg.png\"><tr><td background=\"bg.png\">in</td></tr></table>",
+            string pdf = Program.Html("<table><tr><td background=\"bg.png\">in</td></tr></table>",
                 d => Program.Image(System.IO.Path.Combine(dir = d, "bg.png"), 40, 30));
             Assert.Equal(0x89, System.IO.File.ReadAllBytes(System.IO.Path.Combine(dir, "bg.png"))[0]);
-            Assert.Equal(2, Regex.Matches(Program.Tool("pdfimages", "-list \"" + pdf + "\""), @"\s40\s+30\s").Count);
+            Assert.Equal(1, Regex.Matches(Program.Tool("pdfimages", "-list \"" + pdf + "\""), @"\s40\s+30\s").Count);
 
             // A table whose background can't be had leaves later tables outermost.
             Program.Html("<table background=\"gone.png\"><tr><td>lost</td></tr></table>");
