@@ -270,7 +270,7 @@ namespace ObreZa
             currDiv.m_alignCreated = true;
             int currSugeridoLength = 0;
             bool isNewDiv = false;
-            bool res = false;
+            bool divInserted = false;
             // Line capacity in the units used for measuring text, which is the cell width times
             // TextContent.scale.
             int max = (int)(getWidth() * TextContent.scale);
@@ -311,7 +311,7 @@ namespace ObreZa
                         // items on the same line go into the Div that is already in the list.
                         m_contents.Insert(i + 1, currDiv);
                         isNewDiv = true;
-                        res = true;
+                        divInserted = true;
                     }
                     currSugeridoLength += imageLength;
 
@@ -320,9 +320,9 @@ namespace ObreZa
                     // 100 used, the left is 150 or 300. Negative values are clamped to 0 when the
                     // line overflows.
                     if (getCenterAlign())
-                        left = (short)((float)((max - currSugeridoLength))/2);
+                        left = (short)((max - currSugeridoLength) / 2);
                     else
-                        left = (short)((float)(max - currSugeridoLength));
+                        left = (short)(max - currSugeridoLength);
 
                     if (left < 0) left = 0;
                     
@@ -332,10 +332,10 @@ namespace ObreZa
                     // from skipping whatever slid into slot i, unless that is the Div just inserted.
                     m_contents.Remove(m_contents[i]);
                     CellContentCount -= 1;
-                    if (!res)
+                    if (!divInserted)
                         i -= 1;
                     else
-                        res = false;
+                        divInserted = false;
                 }
                 else if (m_contents[i].GetType() == typeof(TextContent))
                 {
@@ -349,7 +349,7 @@ namespace ObreZa
                         // remainder before the full-width wrap below.
                         if (currSugeridoLength != 0)
                         {
-                            sys.WordWrap(ref copy, (int)((TextContent)m_contents[i]).getSize(), ((TextContent)m_contents[i]).getFont(), ((TextContent)m_contents[i]).getStyle(), TextContent.useStandardFonts, max - currSugeridoLength);
+                            sys.WordWrap(ref copy, ((TextContent)m_contents[i]).getSize(), ((TextContent)m_contents[i]).getFont(), ((TextContent)m_contents[i]).getStyle(), TextContent.useStandardFonts, max - currSugeridoLength);
                             anteriorSalto = copy.IndexOf('\n');
                             // Text with no newline counts as a single line running to its end. -1
                             // is reached only for an empty string.
@@ -363,11 +363,11 @@ namespace ObreZa
                             else
                                 copy = text;
                         }
-                        sys.WordWrap(ref copy, (int)((TextContent)m_contents[i]).getSize(), ((TextContent)m_contents[i]).getFont(), ((TextContent)m_contents[i]).getStyle(), TextContent.useStandardFonts, max);
+                        sys.WordWrap(ref copy, ((TextContent)m_contents[i]).getSize(), ((TextContent)m_contents[i]).getFont(), ((TextContent)m_contents[i]).getStyle(), TextContent.useStandardFonts, max);
                         anteriorSalto = copy.IndexOf('\n');
                         if (anteriorSalto == -1 && copy.Length > 0)
                             anteriorSalto = copy.Length;
-                        int y = 0;
+                        int insertedDivs = 0;
                         while (anteriorSalto != -1)
                         {
                             string cadena = copy.Substring(0, anteriorSalto);
@@ -394,7 +394,7 @@ namespace ObreZa
                             // aligned lines do not touch the right edge.
                             cadena += "_";
 
-                            int len = sys.get_MaxWidth(cadena, current.getFont(), current.getStyle(), (int)current.getSize(), TextContent.useStandardFonts);
+                            int len = sys.get_MaxWidth(cadena, current.getFont(), current.getStyle(), current.getSize(), TextContent.useStandardFonts);
                             currSugeridoLength += len;
                             short left = 0;
                             if (getCenterAlign())
@@ -406,13 +406,13 @@ namespace ObreZa
                             currDiv.setLeft(left);
                             if (!isNewDiv)
                             {
-                                y += 1;
-                                m_contents.Insert(i + y, currDiv);
+                                insertedDivs += 1;
+                                m_contents.Insert(i + insertedDivs, currDiv);
                                 isNewDiv = true;
-                                // res records that a Div now sits right after the source run. Once
-                                // the run is removed that Div takes index i, so the loop does not
-                                // step back onto it.
-                                res = true;
+                                // divInserted records that a Div now sits right after the source
+                                // run. Once the run is removed that Div takes index i, so the loop
+                                // does not step back onto it.
+                                divInserted = true;
                                 CellContentCount += 1;
                             }
 
@@ -449,10 +449,10 @@ namespace ObreZa
                         m_contents.Remove(m_contents[i]);
                         CellContentCount -= 1;
 
-                        if (!res)
+                        if (!divInserted)
                             i -= 1;
                         else
-                            res = false;
+                            divInserted = false;
                     }
                 }
                 else
@@ -485,9 +485,9 @@ namespace ObreZa
                         short left = 0;
                         currSugeridoLength = (int)(((Cell)m_contents[i]).getWidth() * TextContent.scale);
                         if (getCenterAlign())
-                            left = (short)((float)((max - currSugeridoLength)) / 2);
+                            left = (short)((max - currSugeridoLength) / 2);
                         else
-                            left = (short)((float)(max - currSugeridoLength));
+                            left = (short)(max - currSugeridoLength);
                         if (left < 0) left = 0;
                         ((Cell)m_contents[i]).setLeft(left);
                     }
@@ -523,7 +523,7 @@ namespace ObreZa
                 }
             }
 
-            TextContent.forceNewTextPos((short)0);
+            TextContent.forceNewTextPos(0);
             char[] emptyChar = new char[1];
             emptyChar[0] = ' ';
             bool isPrevContentImage = false;
@@ -1174,10 +1174,9 @@ namespace ObreZa
             if (special[0] == '#')
             {
                 special = special.Substring(1);
-                while (special.Length > 0)
+                if (special.Length > 0)
                 {
                     value = (char)int.Parse(special, System.Globalization.NumberStyles.Integer);
-                    break;
                 }
             }
             else
@@ -1354,8 +1353,6 @@ namespace ObreZa
         /// </summary>
         protected virtual void processTag(AttributeList tag)
         {
-            char[] emptyChar = new char[1];
-            emptyChar[0] = ' ';
             switch (tag.Name)
             {
                 case "li":
