@@ -119,7 +119,7 @@ namespace ObreZa
         {
             for (int i = m_tagList.Count - 1; i >= 0; i--)
             {
-                AttributeList etag = ( AttributeList)m_tagList[i];
+                AttributeList etag = m_tagList[i];
                 if (etag.Name.Equals(tagName))
                 {
                     m_tagList.Remove(etag);
@@ -132,14 +132,12 @@ namespace ObreZa
 
         public HTMLState getCurrentState()
         {
-            int i = 0;
             if (m_dirty)
             {
                 m_currentState = m_defaultState;
-                for (i = 0; i < m_tagList.Count; i++)
+                for (int i = 0; i < m_tagList.Count; i++)
                 {
-                    AttributeList tag = (AttributeList)(m_tagList[i]);
-                    processTag(tag);
+                    processTag(m_tagList[i]);
                 }
                 m_dirty = false;
             }
@@ -231,7 +229,7 @@ namespace ObreZa
 
                     for (int att = 0; att < tag.List.Count; att++)
                     {
-                        Attribute attribute = (Attribute)(tag.List[att]);
+                        Attribute attribute = (Attribute)tag.List[att];
                         switch (attribute.Name)
                         {
                             case "style":
@@ -303,7 +301,7 @@ namespace ObreZa
             if (color == "#ffffff")
             {
                 //white font sucks
-                m_currentState.fontColor = (Color.Black.ToArgb());
+                m_currentState.fontColor = Color.Black.ToArgb();
                 
             }
             else if (color.StartsWith("#"))
@@ -472,14 +470,12 @@ namespace ObreZa
         }
         private void setOldFontSize(string size)
         {
-            double newSize = -1;
-            
-            newSize = Double.Parse(size);
+            double newSize = Double.Parse(size);
             // A signed size such as +1 or -1 is relative to size 2, whose 12 points are the
             // default text size.
             if (size.Trim().StartsWith("+") || size.Trim().StartsWith("-"))
                 newSize += 2;
-            short sizeNum = (short)(newSize);
+            short sizeNum = (short)newSize;
             if (sizeNum > 7)
             {
                 sizeNum = 7;
