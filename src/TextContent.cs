@@ -167,7 +167,7 @@ namespace ObreZa
 
             string line = m_text;
 
-            util.WordWrap(ref line, m_fontSize, m_font, m_fontStyle, useStandardFonts, (int)((width*scale)));
+            util.WordWrap(ref line, m_fontSize, m_font, m_fontStyle, useStandardFonts, (int)(width*scale));
            
 
             IPDFPage page = pageMgr.getPage(m_cursorY);
@@ -176,7 +176,7 @@ namespace ObreZa
             //then close previous page and get a new page
             if(prevPage != page && !forceNewPos)
             {
-                page.BeginText((int)m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)((width*scale)));
+                page.BeginText(m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)(width*scale));
             }
 
             
@@ -211,7 +211,7 @@ namespace ObreZa
                 }
                 prevPage = page;
                 page = pageMgr.getPage(m_cursorY);
-                page.BeginText((int)m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)((width*scale)));
+                page.BeginText(m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)(width*scale));
                 textStarted = true;
             }
 
@@ -231,7 +231,7 @@ namespace ObreZa
                     page.EndText();
                     prevPage = page;
                     page = pageMgr.getPage(m_cursorY);
-                    page.BeginText((int)m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)((m_parent.getWidth()*scale)));
+                    page.BeginText(m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)(m_parent.getWidth()*scale));
                     forceNewPos = false;
                     lastForceWidth = 0;
                     
@@ -247,7 +247,7 @@ namespace ObreZa
                 if (line.Length > 0)
                 {
                     width = m_parent.getWidth();
-                    util.WordWrap(ref line, m_fontSize, m_font, m_fontStyle, useStandardFonts, (int)((width*scale)));
+                    util.WordWrap(ref line, m_fontSize, m_font, m_fontStyle, useStandardFonts, (int)(width*scale));
                     int lastPos = 0;
                     strPos = line.IndexOf('\n');
 
@@ -262,7 +262,7 @@ namespace ObreZa
                         if (prevPage != page)
                         {
                             prevPage.EndText();
-                            page.BeginText((int)m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)((width*scale)));
+                            page.BeginText(m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)(width*scale));
                         }
                         page.AddText(line.Substring(lastPos, strPos - lastPos + 1), m_font, m_fontSize, m_fontStyle, m_argbColor);
                         m_cursorY += (short)(1.2 * m_fontSize);
@@ -278,7 +278,7 @@ namespace ObreZa
                     {
                         prevPage.EndText();
                         m_cursorX = m_parent.getInitialCursorX();
-                        page.BeginText((int)m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)((width*scale)));
+                        page.BeginText(m_cursorX, page.PageHeight - (pageMgr.getRelativeY(page, m_cursorY)+m_fontSize), 0, (int)(width*scale));
                     }
                     page.AddText(line.Substring(lastPos), m_font, m_fontSize, m_fontStyle, m_argbColor);
                 }
@@ -313,7 +313,7 @@ namespace ObreZa
                 }
 
                 width = util.get_MaxWidth(line, m_font, m_fontStyle, m_fontSize, useStandardFonts);             
-                width = (int)((width/scale));
+                width = (int)(width/scale);
                 if (line != "\n")//if only break, then max width is 0, just go to next line
                 {
                     m_cursorX += (short)width;
