@@ -187,7 +187,6 @@ namespace ObreZa
             }
 
             int localCursorY = m_cursorY;
-            short emptyCount = 1;
             char[] chars = { ' ' };
 
             for (int i = 0; i < m_contents.Count; ++i)
@@ -230,14 +229,9 @@ namespace ObreZa
                 {
                     if ( ((TextContent)m_contents[i]).getText().Trim(chars).Length > 0 )
                     {
-                        emptyCount = 1;
                         m_cursorX = m_initialCursorX;
                         m_cursorY = m_cursorYMax;
                     }
-                }
-                else
-                {
-                    emptyCount++;
                 }
             }
 
@@ -289,10 +283,9 @@ namespace ObreZa
             short specCount = 0;
             short noSpecCount = 0;
 
-            int i;
             // Totals only the cells since the last non-blank text before idx, stopping at the
             // first non-blank text at or after idx, so only the row containing idx is counted.
-            for (i = 0; i < m_contents.Count; ++i)
+            for (int i = 0; i < m_contents.Count; ++i)
             {
                 if (m_contents[i].GetType() == typeof(TextContent))
                 {
