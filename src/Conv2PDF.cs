@@ -216,7 +216,7 @@ namespace ObreZa
         /// </summary>
         private static void UpdateProgress(ConvProgressEventArgs e)
         {
-            progForm.Invoke(new ProgressForm.UpdateProgessDelegate(progForm.UpdateProgress), e);
+            progForm.Invoke(new ProgressForm.UpdateProgressDelegate(progForm.UpdateProgress), e);
         }
 
         /// <summary>
@@ -378,7 +378,7 @@ namespace ObreZa
                     // their own size.
                     if (imgw > pageWidth - leftMargin - rightMargin)
                     {
-                        imgh = (int)((double)imgh / (((double)imgw)  / ((double)(pageWidth - leftMargin - rightMargin))));
+                        imgh = (int)(imgh / ((double)imgw / (pageWidth - leftMargin - rightMargin)));
                         imgw = pageWidth - leftMargin - rightMargin;
                     }
 

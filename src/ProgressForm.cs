@@ -10,8 +10,7 @@ namespace ObreZa
     /// </summary>
     public class ProgressForm : System.Windows.Forms.Form
     {
-        // UpdateProgess keeps the spelling Conv2PDF uses.
-        public delegate void UpdateProgessDelegate(ConvProgressEventArgs e);
+        public delegate void UpdateProgressDelegate(ConvProgressEventArgs e);
         public delegate void NotifyCompleteDelegate();
         public delegate void NotifyErrorDelegate();
 
