@@ -45,8 +45,6 @@ namespace ObreZa
             int count = 0;
             // literal array of '{','}' 
             char[] braket = {'{','}'};
-            // set start pos. -> 0.
-            int pos = 0;
             // set index. -> position at '{' or '}' . 
             int index = m_rtf.IndexOfAny(braket);
             // while index is not -1. most of rtf has braket. 
@@ -376,47 +374,47 @@ namespace ObreZa
                 // next htmlIndex is next position of previous htmlIndex. (find end tr) 
                 htmlIndex = m_rtf.IndexOf("</tr>", htmlIndex + 1);
             }
-            // htmlTextArray is in the td tag. find begin "<td"; 
-            int htmlTextArray = m_rtf.IndexOf("<td");
-            // while htmlTextArray is not -1 
-            while (htmlTextArray != -1)
+            // tdIndex is in the td tag. find begin "<td"; 
+            int tdIndex = m_rtf.IndexOf("<td");
+            // while tdIndex is not -1 
+            while (tdIndex != -1)
             {
-                // add htmlTextArray position. - find ">" and htmlTextArray set to ">" posiotn + 1. 
-                htmlTextArray = m_rtf.IndexOf(">", htmlTextArray) + 1;
+                // add tdIndex position. - find ">" and tdIndex set to ">" posiotn + 1. 
+                tdIndex = m_rtf.IndexOf(">", tdIndex) + 1;
                 // index s about font tag. 
                 int tindex;
-                // find begin "<font color=" at htmlTextArray. 
-                tindex = m_rtf.LastIndexOf("<font color=", htmlTextArray);
+                // find begin "<font color=" at tdIndex. 
+                tindex = m_rtf.LastIndexOf("<font color=", tdIndex);
                 // exist. 
                 if (tindex != -1)
                 {
                     // insert m_rtf.IndexOf(">", tindex) - tindex + 1 - to match grammar of hmtl. 
-                    m_rtf = m_rtf.Insert(htmlTextArray, m_rtf.Substring(tindex, m_rtf.IndexOf(">", tindex) - tindex + 1));
+                    m_rtf = m_rtf.Insert(tdIndex, m_rtf.Substring(tindex, m_rtf.IndexOf(">", tindex) - tindex + 1));
                     // insert "</font>" begin at htmlIndex. - to match grammar of hmtl. 
-                    m_rtf = m_rtf.Insert(m_rtf.IndexOf("</td>", htmlTextArray), "</font>");
+                    m_rtf = m_rtf.Insert(m_rtf.IndexOf("</td>", tdIndex), "</font>");
                 }
-                // find begin "<font size=" at htmlTextArray.
-                tindex = m_rtf.LastIndexOf("<font size=", htmlTextArray);
+                // find begin "<font size=" at tdIndex.
+                tindex = m_rtf.LastIndexOf("<font size=", tdIndex);
                 // exist.
                 if (tindex != -1)
                 {
                     // insert m_rtf.IndexOf(">", tindex) - tindex + 1 - to match grammar of hmtl. 
-                    m_rtf = m_rtf.Insert(htmlTextArray, m_rtf.Substring(tindex, m_rtf.IndexOf(">", tindex) - tindex + 1));
+                    m_rtf = m_rtf.Insert(tdIndex, m_rtf.Substring(tindex, m_rtf.IndexOf(">", tindex) - tindex + 1));
                     // insert "</font>" begin at htmlIndex. - to match grammar of hmtl. 
-                    m_rtf = m_rtf.Insert(m_rtf.IndexOf("</td>", htmlTextArray), "</font>");
+                    m_rtf = m_rtf.Insert(m_rtf.IndexOf("</td>", tdIndex), "</font>");
                 }
-                // find begin "<font face=" at htmlTextArray.
-                tindex = m_rtf.LastIndexOf("<font face=", htmlTextArray);
+                // find begin "<font face=" at tdIndex.
+                tindex = m_rtf.LastIndexOf("<font face=", tdIndex);
                 // exist.
                 if (tindex != -1)
                 {
                     // insert m_rtf.IndexOf(">", tindex) - tindex + 1 - to match grammar of hmtl. 
-                    m_rtf = m_rtf.Insert(htmlTextArray, m_rtf.Substring(tindex, m_rtf.IndexOf(">", tindex) - tindex + 1));
+                    m_rtf = m_rtf.Insert(tdIndex, m_rtf.Substring(tindex, m_rtf.IndexOf(">", tindex) - tindex + 1));
                     // insert "</font>" begin at htmlIndex. - to match grammar of hmtl. 
-                    m_rtf = m_rtf.Insert(m_rtf.IndexOf("</td>", htmlTextArray), "</font>");
+                    m_rtf = m_rtf.Insert(m_rtf.IndexOf("</td>", tdIndex), "</font>");
                 }
-                // htmlTextArray begin behind former htmlTextArray  
-                htmlTextArray = m_rtf.IndexOf("<td", htmlTextArray + 1);
+                // tdIndex begin behind former tdIndex  
+                tdIndex = m_rtf.IndexOf("<td", tdIndex + 1);
             }
         }
 
@@ -650,15 +648,15 @@ namespace ObreZa
                 // while index is not -1. 
                 while (index != -1)
                 {
-                    // last position of org. 
-                    char tindex = m_rtf[index + org.Length + 1];
+                    // the character right after org. 
+                    char nextChar = m_rtf[index + org.Length + 1];
                     // if last charactor is not character. 
-                    if (!char.IsLetterOrDigit(tindex))
+                    if (!char.IsLetterOrDigit(nextChar))
                     {
                         // remove org to past character (length(org) + "\\" + last charactor). 
                         m_rtf = m_rtf.Remove(index, org.Length + 2);
                         // insert rep tag. 
-                        m_rtf = m_rtf.Insert(index, rep + tindex);
+                        m_rtf = m_rtf.Insert(index, rep + nextChar);
                         // if closeTag is not blank. 
                         if (closeTag != "")
                         {
